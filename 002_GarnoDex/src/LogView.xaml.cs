@@ -1,0 +1,45 @@
+using System;
+using System.Windows;
+
+namespace GarnoDex
+{
+    /// <summary>
+    /// LogView.xaml 的交互逻辑
+    /// </summary>
+    public partial class LogView : Window
+    {
+        public static LogView Ins { get; private set; }
+        private Log log;
+        public LogView(Log log)
+        {
+            this.log = log;
+            Ins = this;
+            InitializeComponent();
+
+            LogTextBlock.Text = log.text;
+            log.onAppendLog += OnAppendLog;
+
+            //滚动到底部
+            LogTextBlock.Focus();
+            LogTextBlock.CaretIndex = LogTextBlock.Text.Length;
+            LogTextBlock.ScrollToEnd();
+        }
+
+        private void OnAppendLog(string t, LogLevel arg2)
+        {
+            var txt = DateTime.Now.ToString("s") + " " + t;
+            string append = txt + Environment.NewLine;
+            Dispatcher.Invoke(() =>
+            {
+                LogTextBlock.AppendText(append);
+            });
+        }
+
+        protected override void OnClosed(EventArgs e)
+        {
+            base.OnClosed(e);
+            log.onAppendLog -= OnAppendLog;
+            Ins = null;
+        }
+    }
+}
