@@ -7,6 +7,7 @@ using Newtonsoft.Json.Linq;
 using NLog;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Linq;
 using System.Windows;
 
 namespace HisAgent.Views
@@ -28,6 +29,7 @@ namespace HisAgent.Views
             InitializeComponent();
             no = detectionNo;
             ToolBoxWindow.UNREAC_COUNT = 0;
+            Application.Current.Windows.OfType<ToolBoxWindow>().FirstOrDefault()?.clearUnReadCount();
             _user = LoginUserHolder.getLatestUser();
             _chat.DetectionNo = detectionNo;
             _chat.MedecineDoctor = new Doctor();

@@ -159,5 +159,10 @@ namespace HisAgent.Views
             UNREAC_COUNT += 1;
             return _model.UnReadChatCount;
         }
+
+        public void clearUnReadCount() {
+            _model.UnReadChatCount = 0;
+            UNREAC_COUNT = 0;
+        }
     }
 }

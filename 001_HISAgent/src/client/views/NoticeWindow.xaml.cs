@@ -132,7 +132,6 @@ namespace HisAgent.Views
         public void LoadData(int hospitalId, AuditResult auditResult)
         {
             _TreatOrder = new TreatOrder();
-            DataContext = _TreatOrder;
             fillAuditInfo(auditResult.detectionNo);
 
             //加载下方常用的审方意见模板
@@ -228,6 +227,7 @@ namespace HisAgent.Views
                 _TreatOrder.JiaJi = jiaji;
                 logger.Info("okokok:" + JsonConvert.SerializeObject(_TreatOrder));
             }
+            DataContext = _TreatOrder;
 
 
         }
