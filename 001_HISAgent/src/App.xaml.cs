@@ -34,6 +34,7 @@ namespace HisAgent
             ApiRequest.Host = ConfigurationManager.AppSettings["Host"];
             ApiRequest.WebHost = ConfigurationManager.AppSettings["WebHost"];
             ApiRequest.SocketHost = ConfigurationManager.AppSettings["SocketHost"];
+            HeartHttpServer.HisOrigin = ConfigurationManager.AppSettings["HisOrigin"];
             heartHttpServer.Start();
 
             notifyIcon = new System.Windows.Forms.NotifyIcon();

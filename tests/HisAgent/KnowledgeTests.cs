@@ -2,6 +2,8 @@ using HisAgent.Model.Knowledge;
 using HisAgent.Utility;
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Text;
 using Xunit;
 
 namespace Tests.HisAgent
@@ -50,6 +52,23 @@ namespace Tests.HisAgent
 
             Assert.Equal(new[] { categoryList, pageMedicine, fda, medTree, tagTitle, detail },
                 new[] { model.ShowCategoryList, model.ShowPageMedicine, model.ShowFda, model.ShowMedTree, model.ShowTagTitle, model.ShowMedicineDetail });
+        }
+
+        [Fact]
+        public void Utf16FileWithBomIsReadAsUnicodeWhateverItsFirstCharacter()
+        {
+            string file = Path.GetTempFileName();
+            try
+            {
+                File.WriteAllText(file, "中文说明书", Encoding.Unicode);
+                Assert.Equal(Encoding.Unicode, TextUtils.GetType(file));
+                File.WriteAllText(file, "中文说明书", Encoding.BigEndianUnicode);
+                Assert.Equal(Encoding.BigEndianUnicode, TextUtils.GetType(file));
+            }
+            finally
+            {
+                File.Delete(file);
+            }
         }
 
         [Fact]

@@ -17,7 +17,7 @@ namespace HisAgent.Server
 
         private Timer heartBeatTimer; //心跳定时器
 
-        private bool isRetrying = false;
+        private bool isRetrying = false; //关闭回调与心跳线程只让一个在重连
 
         public EventHandler<CloseEventArgs> OnClose { get; set; } = (sender, arg) =>
         {
@@ -51,7 +51,7 @@ namespace HisAgent.Server
                 }
                 catch (System.Exception e)
                 {
-                    logger.Error("socket onclose make error");
+                    logger.Error(e, "socket onclose make error");
                 }
             };
 
@@ -70,22 +70,28 @@ namespace HisAgent.Server
 
         public void ReConnect()
         {
+            lock (heartBeatTimer)
+            {
+                if (isRetrying)
+                {
+                    return;
+                }
+                isRetrying = true;
+            }
             heartBeatTimer.Enabled = false;
             logger.Info("start to re connect socket... , thread name: {0}", Thread.CurrentThread.ManagedThreadId);
             Connect();
 
-            if (instance.IsAlive)
-            {
-                logger.Info("start success , now socket is alive,{0}", Thread.CurrentThread.ManagedThreadId);
-                heartBeatTimer.Enabled = true;
-            }
-            else
+            //连不上就一直重试，用循环而非递归，免得栈溢出
+            while (!instance.IsAlive)
             {
                 Thread.Sleep(5000);
                 logger.Info("start faild, re connect retry");
-                ReConnect();
+                Connect();
             }
-               
+            logger.Info("start success , now socket is alive,{0}", Thread.CurrentThread.ManagedThreadId);
+            heartBeatTimer.Enabled = true;
+            isRetrying = false;
         }
 
         public void heartbeat(object source, ElapsedEventArgs e)

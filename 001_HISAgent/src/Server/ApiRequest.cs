@@ -141,7 +141,7 @@ namespace HisAgent.Server
                     {
                         baseUrl += "&";
                     }
-                    baseUrl += item.Key.ToString() + "=" + item.Value.ToString();
+                    baseUrl += Uri.EscapeDataString(item.Key.ToString()) + "=" + Uri.EscapeDataString(item.Value.ToString());
                     firstFlag = false;
                 }
             }

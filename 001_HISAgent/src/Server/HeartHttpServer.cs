@@ -15,6 +15,9 @@ namespace HisAgent.Server
         private static Logger logger = LogManager.GetCurrentClassLogger();
         private HttpListener _listener;
 
+        //HIS网页的地址(Origin)，App启动时从App.config读取；其他网页的请求一律拒绝
+        public static string HisOrigin = "";
+
         public void Start()
         {
             this._listener = new HttpListener();
@@ -48,7 +51,17 @@ namespace HisAgent.Server
                     response.ContentType = "text/plain";
                     response.KeepAlive = true;
                     response.StatusCode = 200;
-                    response.AddHeader("Access-Control-Allow-Origin", "*");
+                    response.AddHeader("Access-Control-Allow-Origin", HisOrigin);
+                    string origin = request.Headers["Origin"];
+                    string fetchSite = request.Headers["Sec-Fetch-Site"];
+                    //浏览器里的网页发来的请求(带Origin或跨站的Sec-Fetch-Site)只接受HIS网页的，以免任意网页关闭代理或登录医生
+                    if ((origin == null || origin != HisOrigin) && (origin != null || (fetchSite != null && fetchSite != "none")))
+                    {
+                        logger.Info("refuse request from web page, origin:{0}", origin);
+                        response.StatusCode = 403;
+                        response.Close();
+                    }
+                    else
                     using (var writer = new StreamWriter(response.OutputStream, Encoding.UTF8))
                     {
                         try
@@ -64,8 +77,10 @@ namespace HisAgent.Server
                                 {
                                     case "close":
                                         App.RemoveNotifyIcon();
-                                        Environment.Exit(0);
                                         writer.Write("1");
+                                        writer.Close();
+                                        response.Close();
+                                        Environment.Exit(0);
                                         break;
                                     case "medshow":
                                         TopIconWindow.ShowMed(query.Get("code"));

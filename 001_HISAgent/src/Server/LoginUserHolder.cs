@@ -44,9 +44,10 @@ namespace HisAgent.Server
                 return;
             }
 
+            //重建字典而非Remove：Remove空出的位置会被后登录的用户占用，遍历顺序就不再是登录顺序
             if (LoginUserContext.ContainsKey(code))
             {
-                LoginUserContext.Remove(code);
+                LoginUserContext = LoginUserContext.Where(o => o.Key != code).ToDictionary(o => o.Key, o => o.Value);
             }
             LoginUserContext.Add(code, profile);
             resetLatestUserCode(code);
@@ -63,7 +64,7 @@ namespace HisAgent.Server
 
             if (LoginUserContext.ContainsKey(code))
             {
-                LoginUserContext.Remove(code);
+                LoginUserContext = LoginUserContext.Where(o => o.Key != code).ToDictionary(o => o.Key, o => o.Value);
             }
 
             //重置最新UserCode

@@ -7,6 +7,7 @@ using System;
 using System.Runtime.InteropServices;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Media;
 
 using Timer = System.Timers.Timer;
 using System.Threading;
@@ -33,9 +34,10 @@ namespace HisAgent.Views
 
         Timer timer;
         int left, top, width, height;
+        DpiScale dpi; //GetCursorPos是物理像素，窗口位置是设备无关单位
         bool isMovingWindow = false;
         private static Logger logger = LogManager.GetCurrentClassLogger();
-        private static int defaultCountDown = LoginUserHolder.getLatestUser() == null ? 60000 : Convert.ToInt32(LoginUserHolder.getLatestUser().CloseAgentTime);
+        private static int defaultCountDown => LoginUserHolder.getLatestUser() == null ? 60000 : Convert.ToInt32(LoginUserHolder.getLatestUser().CloseAgentTime);
 
         [DllImport("user32.dll")]
         public static extern bool GetCursorPos(out POINT pt);//获取当前鼠标位置
@@ -106,6 +108,7 @@ namespace HisAgent.Views
             top = (int)this.Top;
             width = (int)this.Width;
             height = (int)this.Height;
+            dpi = VisualTreeHelper.GetDpi(this);
             timer.Interval = 500;
             timer.Elapsed += (a, b) =>
             {
@@ -127,7 +130,7 @@ namespace HisAgent.Views
                     {
                         countDown = defaultCountDown;
                     }
-                    else if (p.X > left && p.Y > top && p.X < (left + width) && p.Y < (top + height))
+                    else if (p.X / dpi.DpiScaleX > left && p.Y / dpi.DpiScaleY > top && p.X / dpi.DpiScaleX < (left + width) && p.Y / dpi.DpiScaleY < (top + height))
                     {
                         countDown = defaultCountDown;
                     }

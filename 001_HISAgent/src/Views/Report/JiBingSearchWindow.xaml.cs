@@ -39,7 +39,7 @@ namespace HisAgent.Views.Report
         private void search(int curPage)
         {
             var data = ApiRequest.get("/api/adr/query_icd10?admNo=" + this.admNo, null, true)
-                .Value<JArray>("data");
+                ?.Value<JArray>("data") ?? new JArray();
             var collection = new ObservableCollection<JiBingModel>();
 
             foreach (var info in data)

@@ -41,7 +41,7 @@ namespace HisAgent.Views.Tabs
             }
 
 
-            JArray jarrsy = ApiRequest.get("/api/search/query_medicine?searchKey=" + sb.Text, null, true).Value<JArray>("data");
+            JArray jarrsy = ApiRequest.get("/api/search/query_medicine?searchKey=" + System.Uri.EscapeDataString(sb.Text), null, true)?.Value<JArray>("data");
             if (jarrsy == null || jarrsy.Count == 0)
             {
                 SearchBox.ItemsSource = new ObservableCollection<MedicineModel>();

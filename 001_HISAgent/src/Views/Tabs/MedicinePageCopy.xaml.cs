@@ -175,7 +175,7 @@ namespace HisAgent.Views.Tabs
             var medicine = _model.Medicine;
             if(tag == "jjtj")
             {
-                JArray list = ApiRequest.get("/api/knowledge/client/usage/query?medicineId=" + medicine.id).Value<JArray>("data");
+                JArray list = ApiRequest.get("/api/knowledge/client/usage/query?medicineId=" + medicine.id)?.Value<JArray>("data") ?? new JArray();
                 _model.PageCount = 1;
                 _model.CurrentPage = 1;
                 _model.PageSize = 12;
@@ -197,7 +197,7 @@ namespace HisAgent.Views.Tabs
                 return list.Count;
             }
 
-            var pageData = ApiRequest.get("/api/knowledge/client/medicine_interaction/query?medicineIdA=" + medicine.id+ "&sugFlag=" + tag + "&pageSize=" + pageSize + "&page=" + page).Value<JObject>("data")?.ToObject<PageModel>();
+            var pageData = ApiRequest.get("/api/knowledge/client/medicine_interaction/query?medicineIdA=" + medicine.id+ "&sugFlag=" + tag + "&pageSize=" + pageSize + "&page=" + page)?.Value<JObject>("data")?.ToObject<PageModel>() ?? new PageModel { list = new List<JObject>() };
             logger.Info("data:" + pageData.ToString());
             
             _model.PageCount = pageData.totalPage;
@@ -366,7 +366,7 @@ namespace HisAgent.Views.Tabs
                 tb.SelectionStart = tb.Text.Length;
 
             }
-            JArray data = ApiRequest.get("/api/search/query_medicine?searchKey=" + cmb.Text).Value<JArray>("data");
+            JArray data = ApiRequest.get("/api/search/query_medicine?searchKey=" + System.Uri.EscapeDataString(cmb.Text))?.Value<JArray>("data");
             if (data == null || data.Count == 0)
             {
                 SearchBox.ItemsSource = new ObservableCollection<MedicineModel>();

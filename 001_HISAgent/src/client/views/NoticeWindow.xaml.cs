@@ -95,7 +95,7 @@ namespace HisAgent.Views
             if (_TreatOrder.DoctorCode != null && _TreatOrder.DoctorCode != "")
             {
                 JToken getResp = ApiRequest.@get($"/api/employee/query_signature?employCode={_TreatOrder.DoctorCode}", null, true, _TreatOrder.DoctorCode);
-                var signature = getResp.Value<string>("data");
+                var signature = getResp?.Value<string>("data");
                 if (signature != null && signature != "")
                 {
                     try

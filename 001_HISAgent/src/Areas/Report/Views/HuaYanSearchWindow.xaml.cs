@@ -135,6 +135,7 @@ namespace HisAgent.Views.Report
             if (chooseList.Count() <= 0)
             {
                 Close();
+                return;
             }
 
             var arg = new ChooseEventArgs();

@@ -180,7 +180,7 @@ namespace HisAgent.Model.Notice
             switch (status)
             {
                 case "WAIT_ALLOCATION":
-                    return "WAIT_ALLOCATION";
+                    return "待分配";
                 case "WAIT_PROCESSING":
                     return "待处理";
                 case "HALTING_PROCESSING":

@@ -6,6 +6,7 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using NLog;
 using System;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Windows;
 using System.Windows.Controls;
@@ -228,7 +229,7 @@ namespace HisAgent.Views.Tabs
 
                 var jContrallacude1 = ApiRequest.get("/api/knowledge/client/usage/query?medicineId=" + medicine.id);
 
-                var data11 = jContrallacude1.Value<JArray>("data");
+                var data11 = jContrallacude1?.Value<JArray>("data") ?? new JArray();
 
 
                 _model.PageCount = 1;
@@ -261,7 +262,7 @@ namespace HisAgent.Views.Tabs
             var jContrallacude = ApiRequest.get("/api/knowledge/client/medicine_interaction/query?medicineIdA=" + medicine.id + "&sugFlag=" + tag + "&pageSize=" + pageSize + "&page=" + page);
 
 
-            var data = jContrallacude.Value<JObject>("data")?.ToObject<PageModel>();
+            var data = jContrallacude?.Value<JObject>("data")?.ToObject<PageModel>() ?? new PageModel { list = new List<JObject>() };
             logger.Info("data:" + data.ToString());
             _model.PageCount = data.totalPage;
             _model.CurrentPage = data.page;
@@ -478,7 +479,7 @@ namespace HisAgent.Views.Tabs
                 }
             }
 
-            var jSearch = ApiRequest.get("/api/search/query_medicine?searchKey=" + box.Text).Value<JArray>("data");
+            var jSearch = ApiRequest.get("/api/search/query_medicine?searchKey=" + Uri.EscapeDataString(box.Text))?.Value<JArray>("data");
             if (jSearch == null || jSearch.Count == 0)
             {
                 SearchBox.ItemsSource = new ObservableCollection<MedicineModel>();
