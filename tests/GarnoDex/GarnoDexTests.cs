@@ -38,6 +38,7 @@ namespace Tests.GarnoDex
                 Mode = VpnMode.PPTP, AutoChangeIp = true, ChangeInterval = 30, AutoReconnect = true, AutoReconnectCount = 3
             }.WriteToFile();
             Assert.True(File.Exists(Path.Combine(_dataHome, "GarnoDex", "config.json")));
+            Assert.DoesNotContain("p1001", File.ReadAllText(Path.Combine(_dataHome, "GarnoDex", "config.json")));
 
             var config = SavedConfig.LoadFromFile();
             Assert.Equal("vpn1001", config.User.Username);

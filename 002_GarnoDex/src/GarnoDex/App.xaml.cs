@@ -67,25 +67,34 @@ namespace GarnoDex
 
         public async void CheckUpdate()
         {
-            JObject respJson = JObject.Parse(await this.HttpClient.GetStringAsync("http://service.vpnprovider.example/service/vpnclient/update?version=" + this.Version.ToString()));
-            if (respJson.ContainsKey("E"))
+            try
             {
-                AduMessageBox.Show(respJson.Value<string>("E"));
-                return;
-            }
-            JObject resultJson = respJson.Value<JObject>("P");
-            if (resultJson.Value<bool>("update"))
-            {
-                if (AduMessageBox.ShowOKCancel(resultJson.Value<string>("desc"), "发现新版本", "更新", "取消") == MessageBoxResult.OK)
+                JObject respJson = JObject.Parse(await this.HttpClient.GetStringAsync("http://service.vpnprovider.example/service/vpnclient/update?version=" + this.Version.ToString()));
+                if (respJson.ContainsKey("E"))
                 {
-                    Uri updateUri;
-                    if (Uri.TryCreate(resultJson.Value<string>("url"), UriKind.Absolute, out updateUri)
-                        && (updateUri.Scheme == Uri.UriSchemeHttp || updateUri.Scheme == Uri.UriSchemeHttps))
-                        Process.Start(updateUri.AbsoluteUri);
+                    AduMessageBox.Show(respJson.Value<string>("E"));
+                    return;
                 }
-                return;
+                JObject resultJson = respJson.Value<JObject>("P");
+                if (resultJson.Value<bool>("update"))
+                {
+                    if (AduMessageBox.ShowOKCancel(resultJson.Value<string>("desc"), "发现新版本", "更新", "取消") == MessageBoxResult.OK)
+                    {
+                        Uri updateUri;
+                        if (Uri.TryCreate(resultJson.Value<string>("url"), UriKind.Absolute, out updateUri)
+                            && (updateUri.Scheme == Uri.UriSchemeHttp || updateUri.Scheme == Uri.UriSchemeHttps))
+                            Process.Start(updateUri.AbsoluteUri);
+                    }
+                    return;
+                }
+                AduMessageBox.Show(resultJson.Value<string>("desc"));
             }
-            AduMessageBox.Show(resultJson.Value<string>("desc"));
+            catch (Exception ex)
+            {
+                //async void里的异常会让程序崩溃：服务器连不上、超时或回复不是JSON时只提示
+                AduMessageBox.Show("检查更新失败: " + ex.Message);
+                Trace.WriteLine(ex);
+            }
         }
 
         public bool IsAutoStart()
@@ -93,8 +102,9 @@ namespace GarnoDex
             try
             {
                 Assembly appAssembly = Assembly.GetExecutingAssembly();
-                if (Registry.CurrentUser.CreateSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run").GetValue(appAssembly.GetName().Name) is string fileName && fileName == appAssembly.Location)
-                    return true;
+                using (RegistryKey keyRun = Registry.CurrentUser.CreateSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run"))
+                    if (keyRun.GetValue(appAssembly.GetName().Name) is string fileName && fileName == appAssembly.Location)
+                        return true;
             }
             catch (Exception e)
             {

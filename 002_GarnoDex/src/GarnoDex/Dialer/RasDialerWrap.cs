@@ -157,9 +157,10 @@ namespace VpnClient.DotRasWrap
 
         private void dialer_DialCompleted(object sender, DialCompletedEventArgs e)
         {
+            //拨号结束(取消、出错或超时)，Disconnect都不用再等
+            waitCancel = false;
             if (e.Cancelled)
             {
-                waitCancel = false;
                 Log.Append("已取消!", GarnoDex.LogLevel.INFO);
             }
             if (e.Connected)
