@@ -25,10 +25,12 @@ namespace HisAgent.Utility
 
         public static System.Text.Encoding GetType(string FILE_NAME)
         {
-            FileStream fs = new FileStream(FILE_NAME, FileMode.Open, FileAccess.Read);
-            System.Text.Encoding r = GetType(fs);
-            fs.Close();
-            return r;
+            using (FileStream fs = new FileStream(FILE_NAME, FileMode.Open, FileAccess.Read))
+            {
+                System.Text.Encoding r = GetType(fs);
+                fs.Close();
+                return r;
+            }
         }
 
         public static System.Text.Encoding GetType(FileStream fs)
@@ -99,7 +101,7 @@ namespace HisAgent.Utility
             }
             if (charByteCounter > 1)
             {
-                throw new Exception("非预期的byte格式");
+                return false; //最后一个字符不完整，不是UTF8
             }
             return true;
         }

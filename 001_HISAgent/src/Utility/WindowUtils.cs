@@ -17,6 +17,7 @@ namespace HisAgent.Utility
             RegistryKey key = Registry.CurrentUser.CreateSubKey(path);
             //设置键值
             key.SetValue("Bounds", window.RestoreBounds);
+            key.Close();
         }
 
         public static void SetSize(Window window)
@@ -55,6 +56,10 @@ namespace HisAgent.Utility
             catch (Exception exception)
             {
                 logger.Error(exception);
+            }
+            finally
+            {
+                key.Close();
             }
         }
 

@@ -35,7 +35,7 @@ namespace HisAgent.Views
                 TextBox tbx = (TextBox)SearchBox.Template.FindName("PART_EditableTextBox", SearchBox);
                 tbx.SelectionStart = tbx.Text.Length;
             }
-            JArray data = ApiRequest.get("/api/search/query_medicine?searchKey=" + SearchBox.Text)?.Value<JArray>("data");
+            JArray data = ApiRequest.get("/api/search/query_medicine?searchKey=" + System.Uri.EscapeDataString(SearchBox.Text))?.Value<JArray>("data");
             ObservableCollection<MedicineModel> list = new ObservableCollection<MedicineModel>();
             if (data != null)
             {

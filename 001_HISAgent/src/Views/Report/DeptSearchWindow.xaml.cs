@@ -104,7 +104,7 @@ namespace HisAgent.Views.Report
                 AduMessageBox.Show("请输入科室","提示");
                 return;
             }
-            JObject data = ApiRequest.get("/api/department/list?" + "name=" + s, null, true)?.Value<JObject>("data");
+            JObject data = ApiRequest.get("/api/department/list?" + "name=" + Uri.EscapeDataString(s), null, true)?.Value<JObject>("data");
             var collection = new ObservableCollection<DeptModel>();
             if (data == null)
             {

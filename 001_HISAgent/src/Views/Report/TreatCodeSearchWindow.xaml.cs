@@ -115,7 +115,7 @@ namespace HisAgent.Views.Report
                 return;
             }
             JArray data = ApiRequest.get("/api/adr/query_patient?" +
-                "name=" + s +
+                "name=" + Uri.EscapeDataString(s) +
                 "&opIp=" + opIp, null, true)?.Value<JArray>("data");
 
             var collection = new ObservableCollection<TreatCodeModel>();

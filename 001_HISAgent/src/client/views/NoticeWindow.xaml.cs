@@ -139,7 +139,7 @@ namespace HisAgent.Views
             if (resp != null)
             {
                 JObject jsonObj = resp.Value<JObject>("data");
-                var suggestArray = jsonObj.Value<JArray>("list");
+                var suggestArray = jsonObj?.Value<JArray>("list") ?? new JArray();
                 ObservableCollection<Suggest> suggestList = new ObservableCollection<Suggest>();
                 foreach (var item in suggestArray)
                 {
