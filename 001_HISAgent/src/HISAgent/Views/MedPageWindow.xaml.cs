@@ -126,11 +126,12 @@ namespace HisAgent.Views
                 POINT p = new POINT();
                 if (GetCursorPos(out p))
                 {
+                    double x = p.X / dpi.DpiScaleX, y = p.Y / dpi.DpiScaleY;
                     if (isMovingWindow)
                     {
                         countDown = defaultCountDown;
                     }
-                    else if (p.X / dpi.DpiScaleX > left && p.Y / dpi.DpiScaleY > top && p.X / dpi.DpiScaleX < (left + width) && p.Y / dpi.DpiScaleY < (top + height))
+                    else if (x > left && y > top && x < (left + width) && y < (top + height))
                     {
                         countDown = defaultCountDown;
                     }
