@@ -63,24 +63,24 @@ namespace HisAgent.Model.Report
             }
         }
 
-        private string _productCode { get; set; }
+        private string _batchNumber { get; set; }
         public string batchNumber
         {
-            get { return _productCode; }
+            get { return _batchNumber; }
             set
             {
-                _productCode = value;
+                _batchNumber = value;
                 OnPropertyChanged("batchNumber");
             }
         }
 
-        private string _perNum { get; set; }
+        private string _dose { get; set; }
         public string dose
         {
-            get { return _perNum; }
+            get { return _dose; }
             set
             {
-                _perNum = value;
+                _dose = value;
                 OnPropertyChanged("dose");
             }
         }
