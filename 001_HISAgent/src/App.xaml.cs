@@ -167,7 +167,7 @@ namespace HisAgent
             }
             else
             {
-                ToolBoxWindow.UNREAC_COUNT += 1;
+                ToolBoxWindow.UNREAD_COUNT += 1;
             }
         }
 

@@ -265,16 +265,16 @@ namespace HisAgent.Server
                     var stream = response.GetResponseStream();
                     MemoryStream ms = new MemoryStream();
                     //利用索引,创建流读取的字符的长度
-                    byte[] nbytes = new byte[length > 0 ? length : 8192];
-                    int nread = 0;
+                    byte[] buffer = new byte[length > 0 ? length : 8192];
+                    int count = 0;
                     //读取数据
-                    while ((nread = stream.Read(nbytes, 0, nbytes.Length)) > 0)
+                    while ((count = stream.Read(buffer, 0, buffer.Length)) > 0)
                     {
-                        ms.Write(nbytes, 0, nread);
+                        ms.Write(buffer, 0, count);
                     }
-                    byte[] bytess = ms.ToArray();
+                    byte[] bytes = ms.ToArray();
                     ms.Close();
-                    return bytess;
+                    return bytes;
                 }
             }
             catch (Exception ex)

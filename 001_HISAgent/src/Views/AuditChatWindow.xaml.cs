@@ -28,7 +28,7 @@ namespace HisAgent.Views
         {
             InitializeComponent();
             no = detectionNo;
-            ToolBoxWindow.UNREAC_COUNT = 0;
+            ToolBoxWindow.UNREAD_COUNT = 0;
             Application.Current.Windows.OfType<ToolBoxWindow>().FirstOrDefault()?.clearUnReadCount();
             _user = LoginUserHolder.getLatestUser();
             _chat.DetectionNo = detectionNo;

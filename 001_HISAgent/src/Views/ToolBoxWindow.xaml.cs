@@ -23,7 +23,7 @@ namespace HisAgent.Views
 
         int i;
 
-        public static int UNREAC_COUNT = 0;
+        public static int UNREAD_COUNT = 0;
         Logger logger = LogManager.GetCurrentClassLogger();
         MainWindow _MainWindow;
 
@@ -33,7 +33,7 @@ namespace HisAgent.Views
         {
             InitializeComponent();
             this.DataContext = _model;
-            _model.UnReadChatCount = UNREAC_COUNT;
+            _model.UnReadChatCount = UNREAD_COUNT;
             WindowStartupLocation = WindowStartupLocation.Manual;
             Left = point.X;
             Top = point.Y;
@@ -156,13 +156,13 @@ namespace HisAgent.Views
 
         public int plusUnReadCount() {
             _model.UnReadChatCount += 1;
-            UNREAC_COUNT += 1;
+            UNREAD_COUNT += 1;
             return _model.UnReadChatCount;
         }
 
         public void clearUnReadCount() {
             _model.UnReadChatCount = 0;
-            UNREAC_COUNT = 0;
+            UNREAD_COUNT = 0;
         }
     }
 }

@@ -67,21 +67,21 @@ namespace HisAgent.Views.Report
                 this.Close();
                 return;
             }
-            ObservableCollection<MedSearchModel> rListss = new ObservableCollection<MedSearchModel>();
+            ObservableCollection<MedSearchModel> chooseList = new ObservableCollection<MedSearchModel>();
             foreach (var item in this._model.SearchList)
             {
                 if (item.IsChecked)
                 {
-                    rListss.Add(item);
+                    chooseList.Add(item);
                 }
             }
-            if (rListss.Count() <= 0)
+            if (chooseList.Count() <= 0)
             {
                 AduMessageBox.Show("请先选择用药");
                 return;
             }
             ChooseEventArgs arg = new ChooseEventArgs();
-            arg.model = rListss;
+            arg.model = chooseList;
             PassValuesEvent(this, arg);
             this.Close();
         }

@@ -41,8 +41,8 @@ namespace HisAgent.Views.Tabs
             }
 
 
-            JArray jarrsy = ApiRequest.get("/api/search/query_medicine?searchKey=" + System.Uri.EscapeDataString(sb.Text), null, true)?.Value<JArray>("data");
-            if (jarrsy == null || jarrsy.Count == 0)
+            JArray data = ApiRequest.get("/api/search/query_medicine?searchKey=" + System.Uri.EscapeDataString(sb.Text), null, true)?.Value<JArray>("data");
+            if (data == null || data.Count == 0)
             {
                 SearchBox.ItemsSource = new ObservableCollection<MedicineModel>();
                 return;
@@ -50,7 +50,7 @@ namespace HisAgent.Views.Tabs
 
             ObservableCollection<MedicineModel> medicines = new ObservableCollection<MedicineModel>();
 
-            foreach (var item in jarrsy)
+            foreach (var item in data)
             {
                 var m = new MedicineModel();
                 m.name = item.Value<string>("name");

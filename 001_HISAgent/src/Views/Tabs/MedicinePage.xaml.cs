@@ -65,22 +65,22 @@ namespace HisAgent.Views.Tabs
             _model.ShowTag = "chengfen";
             logger.Info(jchengfen);
 
-            var mlist = jchengfen.Value<JArray>("list");
+            var medicines = jchengfen.Value<JArray>("list");
             _model.PageCount = jchengfen.Value<int>("pageCount");
             _model.CurrentPage = page;
             _model.PageSize = pageSize;
 
             var list = new ObservableCollection<MedicineInteractionModel>();
-            if (mlist.Count > 0)
+            if (medicines.Count > 0)
             {
 
-                foreach (var item in mlist)
+                foreach (var item in medicines)
                 {
-                    var huyan = new MedicineInteractionModel();
-                    huyan.name = item.Value<string>("medicineName");
-                    huyan.aId = item.Value<int>("medicineId");
-                    list.Add(huyan);
-                    huyan.type = "chengfen";
+                    var medicine = new MedicineInteractionModel();
+                    medicine.name = item.Value<string>("medicineName");
+                    medicine.aId = item.Value<int>("medicineId");
+                    list.Add(medicine);
+                    medicine.type = "chengfen";
                 }
             }
 
@@ -117,9 +117,9 @@ namespace HisAgent.Views.Tabs
             MedPage.Navigate(new MedPage(med));
             //查询药品分类等级
 
-            var musg = ApiRequest.post("/api/knowledge/client/medicine/query_classify?medicineId=" + kid);
+            var classifyResponse = ApiRequest.post("/api/knowledge/client/medicine/query_classify?medicineId=" + kid);
 
-            var levels = musg.Value<JArray>("data");
+            var levels = classifyResponse.Value<JArray>("data");
 
             logger.Info(levels?.ToString());
 
@@ -154,11 +154,11 @@ namespace HisAgent.Views.Tabs
         */
         void OpenNodeChildren(string classifyCode)
         {
-            var nres = ApiRequest.post("/api/knowledge/client/medicine/query_classify_child?classifyCode=" + classifyCode);
-            var nsg = nres.Value<JObject>("data");
+            var childResponse = ApiRequest.post("/api/knowledge/client/medicine/query_classify_child?classifyCode=" + classifyCode);
+            var childData = childResponse.Value<JObject>("data");
             //show 子节点
-            var nodeTypeStr = nsg.Value<string>("type");
-            var data = nsg.Value<JArray>("data");
+            var nodeTypeStr = childData.Value<string>("type");
+            var data = childData.Value<JArray>("data");
             var nodeList = new ObservableCollection<MedicineClassifyNodeMoedel>();
             foreach (var item in data)
             {
@@ -184,32 +184,32 @@ namespace HisAgent.Views.Tabs
 
 
             //show navigattion
-            var nsgres = ApiRequest.post("/api/knowledge/client/medicine/query_classify_parent?classifyCode=" + classifyCode);
-            var nsgject = nsgres.Value<JArray>("data");
+            var parentResponse = ApiRequest.post("/api/knowledge/client/medicine/query_classify_parent?classifyCode=" + classifyCode);
+            var parents = parentResponse.Value<JArray>("data");
 
-            if (nsgject == null)
+            if (parents == null)
             {
                 return;
             }
 
-            var treeList1 = new ObservableCollection<ClassifyModel>();
-            logger.Info(nsgject.ToString());
+            var treeList = new ObservableCollection<ClassifyModel>();
+            logger.Info(parents.ToString());
 
-            if (nsgject == null || nsgject.Count == 0)
+            if (parents == null || parents.Count == 0)
             {
                 return;
             }
 
 
 
-            for (var i = 0; i < nsgject.Count; i++)
+            for (var i = 0; i < parents.Count; i++)
             {
-                var model = nsgject[i].ToObject<ClassifyModel>();
-                model.isLast = i == nsgject.Count - 1;
-                treeList1.Add(model);
+                var model = parents[i].ToObject<ClassifyModel>();
+                model.isLast = i == parents.Count - 1;
+                treeList.Add(model);
             }
 
-            _model.Tree = treeList1;
+            _model.Tree = treeList;
 
         }
 
@@ -227,42 +227,42 @@ namespace HisAgent.Views.Tabs
             {
 
 
-                var jContrallacude1 = ApiRequest.get("/api/knowledge/client/usage/query?medicineId=" + medicine.id);
+                var usageResponse = ApiRequest.get("/api/knowledge/client/usage/query?medicineId=" + medicine.id);
 
-                var data11 = jContrallacude1?.Value<JArray>("data") ?? new JArray();
+                var usages = usageResponse?.Value<JArray>("data") ?? new JArray();
 
 
                 _model.PageCount = 1;
                 _model.CurrentPage = 1;
                 _model.PageSize = this.pageSize;
 
-                var list11 = new ObservableCollection<MedicineInteractionModel>();
-                if (data11.Count > 0)
+                var usageList = new ObservableCollection<MedicineInteractionModel>();
+                if (usages.Count > 0)
                 {
-                    foreach (var item in data11)
+                    foreach (var item in usages)
                     {
 
-                        var huyan = new MedicineInteractionModel();
-                        huyan.name = item.Value<string>("name");
-                        list11.Add(huyan);
-                        huyan.type = tag;
-                        if (list11.Count >= this.pageSize)
+                        var usage = new MedicineInteractionModel();
+                        usage.name = item.Value<string>("name");
+                        usageList.Add(usage);
+                        usage.type = tag;
+                        if (usageList.Count >= this.pageSize)
                         {
                             break;
                         }
 
                     }
                 }
-                _model.PageMedicineList = list11;
+                _model.PageMedicineList = usageList;
                 PageMedicineListControl.ItemsSource = _model.PageMedicineList;
 
-                return data11.Count;
+                return usages.Count;
             }
 
-            var jContrallacude = ApiRequest.get("/api/knowledge/client/medicine_interaction/query?medicineIdA=" + medicine.id + "&sugFlag=" + tag + "&pageSize=" + pageSize + "&page=" + page);
+            var interactionResponse = ApiRequest.get("/api/knowledge/client/medicine_interaction/query?medicineIdA=" + medicine.id + "&sugFlag=" + tag + "&pageSize=" + pageSize + "&page=" + page);
 
 
-            var data = jContrallacude?.Value<JObject>("data")?.ToObject<PageModel>() ?? new PageModel { list = new List<JObject>() };
+            var data = interactionResponse?.Value<JObject>("data")?.ToObject<PageModel>() ?? new PageModel { list = new List<JObject>() };
             logger.Info("data:" + data.ToString());
             _model.PageCount = data.totalPage;
             _model.CurrentPage = data.page;
@@ -275,19 +275,19 @@ namespace HisAgent.Views.Tabs
             {
                 foreach (var item in interactions)
                 {
-                    var huyan = new MedicineInteractionModel();
-                    huyan.name = item.Value<string>("medicineNameB");
-                    huyan.effect = item.Value<string>("effect");
+                    var interaction = new MedicineInteractionModel();
+                    interaction.name = item.Value<string>("medicineNameB");
+                    interaction.effect = item.Value<string>("effect");
 
-                    huyan.title = convertTag(tag);
-                    huyan.type = tag;
-                    huyan.aName = item.Value<string>("medicineNameA");
-                    huyan.bName = item.Value<string>("medicineNameB");
-                    huyan.aId = item.Value<int>("medicineIdA");
-                    huyan.bId = item.Value<int>("medicineIdB");
-                    huyan.effect = item.Value<string>("effect");
-                    huyan.mechanism = item.Value<string>("mechanism");
-                    list.Add(huyan);
+                    interaction.title = convertTag(tag);
+                    interaction.type = tag;
+                    interaction.aName = item.Value<string>("medicineNameA");
+                    interaction.bName = item.Value<string>("medicineNameB");
+                    interaction.aId = item.Value<int>("medicineIdA");
+                    interaction.bId = item.Value<int>("medicineIdB");
+                    interaction.effect = item.Value<string>("effect");
+                    interaction.mechanism = item.Value<string>("mechanism");
+                    list.Add(interaction);
                 }
             }
 
@@ -330,7 +330,7 @@ namespace HisAgent.Views.Tabs
             var model = _model.Medicine;
             logger.Info("tag:" + tag);
 
-            String unio = "【" + model.name + "】 " + convertTag(tag.ToString());
+            String title = "【" + model.name + "】 " + convertTag(tag.ToString());
 
             switch (tag as string)
             {
@@ -341,7 +341,7 @@ namespace HisAgent.Views.Tabs
                         var interactions = searchInteractions(tag.ToString(), 1, pageSize);
                         if (interactions <= 0)
                         {
-                            unio += " 无数据";
+                            title += " 无数据";
                         }
 
                         break;
@@ -351,29 +351,29 @@ namespace HisAgent.Views.Tabs
 
 
 
-                        var jContraindications = ApiRequest.get("/api/knowledge/client/edible/query?medicineId=" + model.id).Value<JObject>("data");
+                        var fdaData = ApiRequest.get("/api/knowledge/client/edible/query?medicineId=" + model.id).Value<JObject>("data");
 
-                        if (jContraindications != null)
+                        if (fdaData != null)
                         {
-                            var medicineModel = new FdaModel();
-                            medicineModel.Notes = jContraindications.Value<string>("notes");
-                            _model.Fda = medicineModel;
+                            var fda = new FdaModel();
+                            fda.Notes = fdaData.Value<string>("notes");
+                            _model.Fda = fda;
                         }
                         else
                         {
-                            unio += " 无数据";
+                            title += " 无数据";
                             _model.Fda = null;
                         }
                         break;
                     }
 
                 default: {
-                        unio += " 无数据";
+                        title += " 无数据";
                         break;
                     }
             }
 
-            _model.TagTitle = unio;
+            _model.TagTitle = title;
             _model.ShowTag = tag.ToString();
         }
 
