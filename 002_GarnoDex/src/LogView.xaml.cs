@@ -16,22 +16,22 @@ namespace GarnoDex
             Ins = this;
             InitializeComponent();
 
-            LogTextBlock.Text = log.text;
+            LogTextBox.Text = log.text;
             log.onAppendLog += OnAppendLog;
 
             //滚动到底部
-            LogTextBlock.Focus();
-            LogTextBlock.CaretIndex = LogTextBlock.Text.Length;
-            LogTextBlock.ScrollToEnd();
+            LogTextBox.Focus();
+            LogTextBox.CaretIndex = LogTextBox.Text.Length;
+            LogTextBox.ScrollToEnd();
         }
 
-        private void OnAppendLog(string t, LogLevel arg2)
+        private void OnAppendLog(string t, LogLevel level)
         {
             var txt = DateTime.Now.ToString("s") + " " + t;
             string append = txt + Environment.NewLine;
             Dispatcher.Invoke(() =>
             {
-                LogTextBlock.AppendText(append);
+                LogTextBox.AppendText(append);
             });
         }
 

@@ -46,7 +46,7 @@ namespace GarnoDex
             this.Config = SavedConfig.LoadFromFile();
         }
 
-        private void Taskbar_OnTrayMouseDoubleClick(object sender, RoutedEventArgs e)
+        private void Taskbar_OnTrayLeftMouseUp(object sender, RoutedEventArgs e)
         {
             if (GarnoDex.MainWindow.Ins != null)
                 GarnoDex.MainWindow.Ins.ReShow();

@@ -20,8 +20,8 @@ namespace VpnClient.DotRasWrap
         public RasDialerWrap()
         {
             _dialer = new RasDialer();
-            _dialer.DialCompleted += new EventHandler<DialCompletedEventArgs>(dialer_DialCompleted);
-            _dialer.StateChanged += new EventHandler<StateChangedEventArgs>(dialer_StateChanged);
+            _dialer.DialCompleted += dialer_DialCompleted;
+            _dialer.StateChanged += dialer_StateChanged;
         }
 
         private bool waitCancel = false;

@@ -30,12 +30,12 @@ namespace GarnoDex
             DataContext = _model;
         }
 
-        public async Task<bool> Login(string u, string p)
+        public async Task<bool> Login(string username, string password)
         {
             HttpContent content = new FormUrlEncodedContent(new List<KeyValuePair<string, string>>()
             {
-                new KeyValuePair<string, string>("username", u),
-                new KeyValuePair<string, string>("password", p),
+                new KeyValuePair<string, string>("username", username),
+                new KeyValuePair<string, string>("password", password),
                 new KeyValuePair<string, string>("version", App.Ins.Version.ToString())
             });
 
@@ -70,8 +70,8 @@ namespace GarnoDex
                 return false;
             }
 
-            user.Add("username", u);
-            user.Add("password", p);
+            user.Add("username", username);
+            user.Add("password", password);
             if (!_model.Remember)
             {
                 _model.Password = "";
